@@ -73,7 +73,7 @@ public sealed class ReportDocument
     {
         get
         {
-            var body = new Body(new Paragraph(new Run(new RunProperties(new Bold()), new Text(Title))));
+            var body = new Body(new Paragraph(new Run(new Text(Title))));
             foreach (var paragraph in _paragraphs)
             {
                 body.Append(new Paragraph(new Run(new Text(paragraph))));
@@ -85,10 +85,7 @@ public sealed class ReportDocument
                     Top = (int)Twips(_layout.Top),
                     Right = Twips(_layout.Right),
                     Bottom = (int)Twips(_layout.Bottom),
-                    Left = Twips(_layout.Left),
-                    Header = 0,
-                    Footer = 0,
-                    Gutter = 0
+                    Left = Twips(_layout.Left)
                 }));
 
             using var stream = new MemoryStream();
