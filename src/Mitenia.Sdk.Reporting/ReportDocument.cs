@@ -43,7 +43,6 @@ public sealed class ReportDocument
         get
         {
             var title = WebUtility.HtmlEncode(Title);
-            var l = _layout;
             var html = new StringBuilder()
                 .AppendLine("<!DOCTYPE html>")
                 .AppendLine("<html>")
@@ -52,7 +51,7 @@ public sealed class ReportDocument
                 .AppendLine($"<title>{title}</title>")
                 // Culture invariante : « 12,5mm » casserait la règle CSS.
                 .AppendLine(FormattableString.Invariant(
-                    $"<style>@page {{ size: {l.Width}mm {l.Height}mm; margin: {l.Top}mm {l.Right}mm {l.Bottom}mm {l.Left}mm; }}</style>"))
+                    $"<style>@page {{ size: {_layout.Width}mm {_layout.Height}mm; margin: {_layout.Top}mm {_layout.Right}mm {_layout.Bottom}mm {_layout.Left}mm; }}</style>"))
                 .AppendLine("</head>")
                 .AppendLine("<body>")
                 .AppendLine($"<h1>{title}</h1>");
